@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.VR;
+
+namespace VRStandardAssets.Utils
+{
+    // Resets the tracking of the VR device when the app is paused or resumed
+    public class VRTrackingReset : MonoBehaviour
+    {
+
+
+        /// <summary>
+        /// Recenters on both pause and resume because pauseStatus is ignored.
+        /// </summary>
+        private void OnApplicationPause(bool pauseStatus)
+        {
+            InputTracking.Recenter();
+        }
+    }
+}
