@@ -32,7 +32,7 @@ public class ItemMultiMaterial_Mgr : MonoBehaviour {
 
     // azzera transizione
     _blendValue = 0;
-    myItemMaterial.SetFloat("Blend", _blendValue);
+    myItemMaterial.SetFloat("_Blend", _blendValue);
 
     // imposta la texture iniziale
     myItemMaterial.SetTexture("_TexMat1", imgDefault);

@@ -773,15 +773,14 @@ public class _ControlInteraction : MonoBehaviour
         if (UI_Mgr.instance.goItemSelected != null && UI_Mgr.instance.goItemSelected.GetComponent<_ItemInteraction>().myItem.info_mb > SimpleDiskUtils.DiskUtils.CheckAvailableSpace(true))
             return;
 
-        // These checks use "btnItemDown"/"btnItemUp", while the dispatcher uses
-        // "btnItemsDown"/"btnItemsUp".
-        if (gameObject.name == "btnItemDown" && UI_Mgr.instance.CanvasInfo.activeSelf == true)
+        // The paging buttons, named as in the dispatcher, ignore gaze while an info panel is open.
+        if (gameObject.name == "btnItemsDown" && UI_Mgr.instance.CanvasInfo.activeSelf == true)
             return;
-        if (gameObject.name == "btnItemUp" && UI_Mgr.instance.CanvasInfo.activeSelf == true)
+        if (gameObject.name == "btnItemsUp" && UI_Mgr.instance.CanvasInfo.activeSelf == true)
             return;
 
 
-        if (gameObject.name == "btnItemDown" || gameObject.name == "btnItemUp")
+        if (gameObject.name == "btnItemsDown" || gameObject.name == "btnItemsUp")
         {
             if (CheckInfoPanelAvailable() == false)
                 return;

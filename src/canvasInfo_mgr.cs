@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using JSONParser;
+using static JSONParser;
 using TMPro;
 
 public class canvasInfo_mgr : MonoBehaviour {

@@ -13,7 +13,7 @@ public class main : MonoBehaviour {
 	private float progressDownload;
 	private float progressPercent;
 
-	private string uri = "https://media.example/videos/sample_1497367879.mp4";
+	public string uri = "https://media.example/videos/sample_1497367879.mp4";
 
 	void Start ()
 	{
