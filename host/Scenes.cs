@@ -221,7 +221,7 @@ namespace Host
             ui.goMainCamera2D = Go("MainCamera2D", ui.goCamera2D.transform);
             ui.goMainCamera2D.AddComponent<Camera>();
             VR2DCameraMouse look = ui.goMainCamera2D.AddComponent<VR2DCameraMouse>();
-            ui.goCameraVR = Go("CameraVR", null);
+            ui.goCameraVR = Go("CameraVR", null, false);
             ui.goCameraVR.AddComponent<VRTrackingReset>();
             ui.goCameraVR.AddComponent<CardBoardSettings>();
             ui.goMainCameraVR = Go("MainCameraVR", ui.goCameraVR.transform);

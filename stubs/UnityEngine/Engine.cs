@@ -40,6 +40,12 @@ namespace UnityEngine
         /// <summary>Forgets every object and all state: a fresh player, as a new launch of the app.</summary>
         public static void Reset()
         {
+            // Objects of the last run read as destroyed, as after a new launch of the player.
+            foreach (GameObject g in objects)
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); invokes.Clear();
             lock (later) later.Clear();
             quitRequested = false; frameCount = 0; Time.time = 0; Time.deltaTime = 0.02f;
@@ -47,6 +53,9 @@ namespace UnityEngine
             PlayerPrefs.Unload();
             Input.Clear();
             VR.VRSettings.Reset();
+            // The plug-ins' process-wide state starts afresh too.
+            Firebase.Analytics.FirebaseAnalytics.collectionEnabled = true;
+            GvrCardboardHelpers.ViewerProfile = null;
         }
 
         /// <summary>One frame of the player loop with a step of dt seconds.</summary>
@@ -137,6 +146,13 @@ namespace UnityEngine
                 Send(b, "Awake");
             }
             if (b.enabledFlag && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
+        }
+
+        /// <summary>Awake, then OnEnable, for the components of those objects that are active in the hierarchy.</summary>
+        internal static void WakeActive(IEnumerable<GameObject> gos)
+        {
+            foreach (GameObject g in gos.Where(g => g.activeInHierarchy).ToList())
+                foreach (Component c in g.components.ToArray()) Wake(c as Behaviour);
         }
 
         internal static void StopCoroutines(MonoBehaviour b)
@@ -392,11 +408,7 @@ namespace UnityEngine.SceneManagement
             Engine.loading = true;
             try { builders[n](); }
             finally { Engine.loading = false; }
-            foreach (GameObject g in Engine.objects.Skip(first).Where(g => g.activeInHierarchy).ToList())
-            {
-                g.everActive = true;
-                foreach (Component c in g.components.ToArray()) Engine.Wake(c as Behaviour);
-            }
+            Engine.WakeActive(Engine.objects.Skip(first));
         }
     }
 }

@@ -153,7 +153,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool instanced;
+        [NonSerialized] bool instanced;
         public Material sharedMaterial;
 
         /// <summary>The object's own copy of its material, made on first use.</summary>

@@ -62,11 +62,7 @@ namespace UnityEngine
             copy.name = src.name + "(Clone)";
             copy.transform.localPosition = src.transform.position;
             copy.transform.localRotation = src.transform.rotation;
-            foreach (GameObject g in copy.Descendants().Where(g => g.activeInHierarchy).ToList())
-            {
-                g.everActive = true;
-                foreach (Component c in g.components.ToArray()) Engine.Wake(c as Behaviour);
-            }
+            Engine.WakeActive(copy.Descendants());
             return (T)map[original];
         }
     }
@@ -125,7 +121,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeFlag = true;
         internal bool dontDestroy;
-        internal bool everActive;
 
         public Transform transform { get; private set; }
 
@@ -179,11 +174,7 @@ namespace UnityEngine
                     if (c is MonoBehaviour) Engine.StopCoroutines((MonoBehaviour)c);
                 }
             }
-            foreach (GameObject g in after.Where(g => !before.Contains(g)))
-            {
-                g.everActive = true;
-                foreach (Component c in g.components.ToArray()) Engine.Wake(c as Behaviour);
-            }
+            Engine.WakeActive(after.Where(g => !before.Contains(g)));
         }
 
         internal IEnumerable<GameObject> Descendants()

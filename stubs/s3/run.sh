@@ -113,7 +113,6 @@ fi
 log "s3rver on $ENDPOINT (pid $SERVER_PID), bucket $BUCKET_NAME holds $count files"
 
 export S3_ENDPOINT="$ENDPOINT"
-export S3_BUCKET="$BUCKET_NAME"
 
 # CMD runs as a child of this script, in its process group (no job control), so it still reads
 # the terminal or pipe given to this script: "<&0" keeps bash from giving a background command

@@ -11,7 +11,7 @@ namespace Firebase.Analytics
         public const string ParameterGroupId = "group_id";
 
         // A fresh process collects until told otherwise.
-        private static bool collectionEnabled = true;
+        internal static bool collectionEnabled = true;
 
         public static void SetAnalyticsCollectionEnabled(bool enabled)
         {

@@ -4,7 +4,7 @@ using UnityEngine;
 public static class GvrCardboardHelpers
 {
     /// <summary>The last viewer profile URL set; null until SetViewerProfile is called.</summary>
-    public static string ViewerProfile { get; private set; }
+    public static string ViewerProfile { get; internal set; }
 
     public static void SetViewerProfile(string viewerProfileUri)
     {

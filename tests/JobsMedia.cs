@@ -1,0 +1,93 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public partial class JobTests
+    {
+        [Fact]
+        public void Job08_Download()
+        {
+            using (var app = Hall())
+            {
+                OpenGallery(app);
+                app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
+                Assert.Null(app.Find("btnItemPlay"));
+                Assert.NotNull(app.Find("pnl4K/btnItem4KDownload"));
+                string hd = Done(app, "VID-CIMA", "videos/cima_hd_DONE.mp4");
+                app.Run("click btnItemDownload");
+                app.Until(() => File.Exists(hd) && app.Find("btnItemPlay") != null);
+                Assert.Null(app.Find("btnItemDownload"));
+                Assert.NotNull(app.Find("btnItemDelete"));
+                // Delete asks first; NO keeps the file, YES removes it.
+                app.Run("click btnItemDelete", "click btnItemDeleteNO");
+                Assert.True(File.Exists(hd));
+                app.Run("click btnItemDelete", "click btnItemDeleteYES", "wait 1");
+                Assert.False(File.Exists(hd));
+                Assert.NotNull(app.Find("btnItemDownload"));
+                // The 4K file the same way.
+                app.Run("click btnItem4KDownload");
+                app.Until(() => File.Exists(Done(app, "VID-CIMA", "videos/cima_4k_DONE.mp4")) && app.Find("btnItem4KPlay") != null);
+            }
+        }
+
+        [Fact]
+        public void Job09_Video()
+        {
+            using (var app = Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
+            {
+                OpenGallery(app);
+                app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D", "click btnItemPlay");
+                Ready(app, "playerVideo");
+                var control = VCR_Mgr.instance.PlayingPlayer.Control;
+                Assert.True(control.IsPlaying());
+                TMPro.TextMeshProUGUI time = app.Find("pnlControls2D/txtTimeVideo").GetComponent<TMPro.TextMeshProUGUI>();
+                string t0 = time.text;
+                app.Run("wait 2");
+                Assert.NotEqual(t0, time.text);
+                app.Run("click btnPause2D");
+                Assert.False(control.IsPlaying());
+                t0 = time.text;
+                app.Run("wait 1");
+                Assert.Equal(t0, time.text);
+                app.Run("click btnPlay2D", "wait 30");
+                Assert.Equal("hallgallery", UI_Mgr.instance._uiState);
+            }
+        }
+
+        [Fact]
+        public void Job10_Photosphere()
+        {
+            using (var app = Hall())
+            {
+                OpenGallery(app);
+                app.Run("click Rifugio al tramonto/Item1Image/btnInfo2D", "click btnItemDownload");
+                app.Until(() => app.Find("btnItemDelete") != null);
+                app.Run("click btnItemPlay");
+                Ready(app, "playerImage");
+                Renderer sphere = app.Find("PlayerImage/SphereImage").GetComponent<Renderer>();
+                app.Until(() => sphere.material.mainTexture != null);
+                Assert.Equal(128, sphere.material.mainTexture.width);
+                Assert.Equal(64, sphere.material.mainTexture.height);
+            }
+        }
+
+        [Fact]
+        public void Job11_QRCode()
+        {
+            using (var app = Start())
+            {
+                app.Run("click btnQR", "wait 1");
+                Assert.Equal("qrcode", UI_Mgr.instance._uiState);
+                Assert.NotNull(app.Find("WebcamPlane"));
+                app.Run("webcam " + Path.Combine(Repo, "host/webcam/noqr.png"), "wait 4");
+                Assert.Equal("qrcode", UI_Mgr.instance._uiState);
+                app.Run("webcam " + Path.Combine(Repo, "host/webcam/qr.png"), "wait 4");
+                Ready(app, "hallgallery");
+                Assert.Equal("SICILIA", UI_Mgr.instance.txtGalleryTitle.text);
+                Assert.NotNull(app.Find("Valle dei Templi/Item1Image"));
+            }
+        }
+    }
+}
