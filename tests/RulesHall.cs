@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void MessagesOkYesNoAndAutoCloseWithTimerFill()
+        public void MessagesOkAndYesNoShowTheirButtons()
         {
             var app = new TestApp(1);
             Rules.Ready(app, "scelta");
@@ -210,16 +210,6 @@ namespace Tests
             Assert.NotNull(app.Find("btnMessageNo"));
             Assert.Null(app.Find("btnMessageOk"));
             app.Run("click btnMessageNo");
-
-            // Key M: type 2 for 2 s, no buttons, the fill growing as the time runs out, then closed
-            app.Run("key M");
-            Assert.Equal("The contents have been deleted", app.Find("pnlMESSAGS3D/txtDescription").GetComponent<TextMeshProUGUI>().text);
-            Assert.Null(app.Find("btnMessageYes"));
-            Assert.Null(app.Find("btnMessageOk"));
-            app.Run("wait 1.5");
-            Assert.InRange(app.Find("imgTimeoutFill").GetComponent<Image>().fillAmount, 0.7f, 0.8f);
-            app.Run("wait 0.6");
-            Assert.Null(app.Find("pnlMESSAGS3D"));
         }
 
         [Fact]

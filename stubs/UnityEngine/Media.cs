@@ -178,8 +178,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string lastState;
-        public void Play(string stateName) { lastState = stateName; }
+        public void Play(string stateName) { }
     }
 
     public class AudioSource : Behaviour
@@ -187,7 +186,7 @@ namespace UnityEngine
         public void Play() { Debug.Log("[Sound] " + name); }
     }
 
-    public struct WebCamDevice { public string name { get; set; } }
+    public struct WebCamDevice { }
 
     /// <summary>The phone's camera: its frames are the image the host names (webcam FILE), or a blank
     /// 640x480 frame when it names none.</summary>
@@ -202,7 +201,6 @@ namespace UnityEngine
             image = path == null ? null : Texture2D.Decode(File.ReadAllBytes(path));
         }
 
-        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera" } }; } }
         public bool isPlaying { get { return playing; } }
         public void Play() { playing = true; }
         public void Stop() { playing = false; }

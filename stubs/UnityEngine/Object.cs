@@ -267,7 +267,6 @@ namespace UnityEngine
                 Engine.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -284,8 +283,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time)
         {
