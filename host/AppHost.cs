@@ -90,7 +90,8 @@ namespace Host
                     case "tap": Drag(F(a[1]), F(a[2]), F(a[1]), F(a[2]), 1); break;
                     case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4]), 6); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); Frame(); break;
-                    case "look": Scenes.Head.localEulerAngles = new Vector3(F(a[1]), F(a[2]), 0); Frame(); break;
+                    case "look": if (!Scenes.Head) throw new HostError("no head-tracked camera in this scene");
+                        Scenes.Head.localEulerAngles = new Vector3(F(a[1]), F(a[2]), 0); Frame(); break;
                     case "webcam": WebCamTexture.SetImage(a.Length > 1 ? Path.GetFullPath(rest) : null); Say("[Host] webcam: " + (a.Length > 1 ? rest : "none")); break;
                     case "pause": Engine.Pause(a[1] == "on"); Frame(); break;
                     case "show": Say(Show(a.Length > 1 ? Find(rest) : null)); break;
@@ -98,10 +99,7 @@ namespace Host
                 }
             }
             catch (HostError e) { Say("[Host] " + e.Message); }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is IOException)
-            {
-                Say("[Host] bad command '" + line.Trim() + "': " + e.Message);
-            }
+            catch (Exception e) { Say("[Host] bad command '" + line.Trim() + "': " + e.Message); }
             return !Quit;
         }
 

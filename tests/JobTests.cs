@@ -11,45 +11,12 @@ namespace Tests
     /// <summary>One test per job of ../shared/DESIGN.md, driven as the host drives the app.</summary>
     public partial class JobTests
     {
-        static string Repo
-        {
-            get
-            {
-                var d = new DirectoryInfo(AppContext.BaseDirectory);
-                while (!File.Exists(Path.Combine(d.FullName, "VRApp.sln"))) d = d.Parent;
-                return d.FullName;
-            }
-        }
-
         /// <summary>Scene 1 up to the choice screen with the catalogue loaded.</summary>
         static TestApp Start(string data = null, Action beforeLoad = null)
         {
             var app = new TestApp(1, data: data, beforeLoad: beforeLoad);
-            app.Until(() => app.Logged("SONO NELLO STATO scelta") && !_InterfaceCommon.instance.isLoading);
-            app.Run("wait 0.5");
+            app.Ready("scelta");
             return app;
-        }
-
-        static TestApp Hall(bool vr = false, Action beforeLoad = null)
-        {
-            TestApp app = Start(beforeLoad: beforeLoad);
-            app.Run("click btnTutorialStart", vr ? "click btnVR" : "click btn2D", "wait 3");
-            Assert.Equal("hall", UI_Mgr.instance._uiState);
-            // An item's info shows its gallery's category image, fetched by the hall's six galleries.
-            app.Until(() => UI_Mgr.instance.categoryImage != null && UI_Mgr.instance.categoryImage.Count == 6);
-            return app;
-        }
-
-        /// <summary>From the hall, taps a gallery item and waits for its gallery.</summary>
-        static void OpenGallery(TestApp app, string hotspot = "1|HS-FEATURED")
-        {
-            app.Run("click " + hotspot + "/Item1Gallery/btnInfo2D");
-            Ready(app, "hallgallery");
-        }
-
-        static void Ready(TestApp app, string state)
-        {
-            app.Until(() => UI_Mgr.instance._uiState == state && !_InterfaceCommon.instance.isLoading);
         }
 
         static string Done(TestApp app, string item, string file)
@@ -64,7 +31,7 @@ namespace Tests
             {
                 string to = Path.Combine(Application.persistentDataPath, "WR/Contents/HS-RESOURCES", item, remote.Replace(".", "_DONE."));
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(Path.Combine(Repo, "stubs/s3/bucket/content", remote), to);
+                File.Copy(Path.Combine(TestApp.Repo, "stubs/s3/bucket/content", remote), to);
             };
         }
 
@@ -142,7 +109,7 @@ namespace Tests
         [Fact]
         public void Job03_Hall()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
                 Assert.Equal(new[] { "1|HS-FEATURED", "2|HS-REGIONI", "3|HS-MARE", "4|HS-MONTAGNA", "5|HS-SORPRESA" },
                     UI_Mgr.instance.goMenuContainer.transform.Cast<Transform>().Select(t => t.name));
@@ -162,7 +129,7 @@ namespace Tests
         [Fact]
         public void Job04_Modes()
         {
-            using (var app = Hall(vr: true))
+            using (var app = TestApp.Hall(vr: true))
             {
                 Assert.Equal("cardboard", VRSettings.loadedDeviceName);
                 Assert.True(app.Logged("[Gvr] viewer profile"));
@@ -197,7 +164,7 @@ namespace Tests
         [Fact]
         public void Job05_Paging()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
                 app.Until(() => File.Exists(Path.Combine(app.Data, "WR/Contents/HS-FEATURED/GALLERY-SICILIA/Cover/gallery_sicilia.jpg")));
                 app.Run("wait 1");
@@ -220,14 +187,14 @@ namespace Tests
         [Fact]
         public void Job06_ItemInfo()
         {
-            using (var app = Hall(vr: true))
+            using (var app = TestApp.Hall(vr: true))
             {
                 // The gaze fills the ring; a gallery item then opens its gallery.
                 app.Run("gaze 3|HS-MARE/Item1Gallery", "wait 0.5");
                 float fill = app.Find("3|HS-MARE/Item1Gallery/imgProgressColor").GetComponent<Image>().fillAmount;
                 Assert.InRange(fill, 0.3f, 0.7f);
                 app.Run("wait 1");
-                Ready(app, "hallgallery");
+                app.Ready("hallgallery");
                 Assert.Equal("SICILIA", UI_Mgr.instance.txtGalleryTitle.text);
                 app.Run("gaze Etna in eruzione/Item1Video", "wait 0.5");
                 Assert.Null(app.Find("Etna in eruzione/CanvasInfoItem"));
@@ -247,9 +214,9 @@ namespace Tests
         [Fact]
         public void Job07_Gallery()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
-                OpenGallery(app);
+                app.OpenGallery();
                 Assert.Equal(new[] { "Cima delle Dolomiti", "Rifugio al tramonto" },
                     UI_Mgr.instance.goGalleryContainer.transform.Cast<Transform>().Select(t => t.name));
                 Assert.NotNull(app.Find("Cima delle Dolomiti/Item1Video"));
@@ -259,7 +226,7 @@ namespace Tests
                 Assert.Equal(128, app.Find("BgdGalleryPlane").GetComponent<Renderer>().sharedMaterial.mainTexture.width);
                 Assert.True(File.Exists(Path.Combine(app.Data, "WR/Bgds/dolomiti_bg.jpg")));
                 app.Run("click CanvasHallGalleryInfo/btnControlHome");
-                Ready(app, "hall");
+                app.Ready("hall");
             }
         }
     }

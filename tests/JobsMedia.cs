@@ -9,9 +9,9 @@ namespace Tests
         [Fact]
         public void Job08_Download()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
-                OpenGallery(app);
+                app.OpenGallery();
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
                 Assert.Null(app.Find("btnItemPlay"));
                 Assert.NotNull(app.Find("pnl4K/btnItem4KDownload"));
@@ -35,11 +35,11 @@ namespace Tests
         [Fact]
         public void Job09_Video()
         {
-            using (var app = Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
+            using (var app = TestApp.Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
             {
-                OpenGallery(app);
+                app.OpenGallery();
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D", "click btnItemPlay");
-                Ready(app, "playerVideo");
+                app.Ready("playerVideo");
                 var control = VCR_Mgr.instance.PlayingPlayer.Control;
                 Assert.True(control.IsPlaying());
                 TMPro.TextMeshProUGUI time = app.Find("pnlControls2D/txtTimeVideo").GetComponent<TMPro.TextMeshProUGUI>();
@@ -59,13 +59,13 @@ namespace Tests
         [Fact]
         public void Job10_Photosphere()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
-                OpenGallery(app);
+                app.OpenGallery();
                 app.Run("click Rifugio al tramonto/Item1Image/btnInfo2D", "click btnItemDownload");
                 app.Until(() => app.Find("btnItemDelete") != null);
                 app.Run("click btnItemPlay");
-                Ready(app, "playerImage");
+                app.Ready("playerImage");
                 Renderer sphere = app.Find("PlayerImage/SphereImage").GetComponent<Renderer>();
                 app.Until(() => sphere.material.mainTexture != null);
                 Assert.Equal(128, sphere.material.mainTexture.width);
@@ -81,10 +81,10 @@ namespace Tests
                 app.Run("click btnQR", "wait 1");
                 Assert.Equal("qrcode", UI_Mgr.instance._uiState);
                 Assert.NotNull(app.Find("WebcamPlane"));
-                app.Run("webcam " + Path.Combine(Repo, "host/webcam/noqr.png"), "wait 4");
+                app.Run("webcam " + Path.Combine(TestApp.Repo, "host/webcam/noqr.png"), "wait 4");
                 Assert.Equal("qrcode", UI_Mgr.instance._uiState);
-                app.Run("webcam " + Path.Combine(Repo, "host/webcam/qr.png"), "wait 4");
-                Ready(app, "hallgallery");
+                app.Run("webcam " + Path.Combine(TestApp.Repo, "host/webcam/qr.png"), "wait 4");
+                app.Ready("hallgallery");
                 Assert.Equal("SICILIA", UI_Mgr.instance.txtGalleryTitle.text);
                 Assert.NotNull(app.Find("Valle dei Templi/Item1Image"));
             }

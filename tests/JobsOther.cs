@@ -12,7 +12,7 @@ namespace Tests
         [Fact]
         public void Job12_HallMenu()
         {
-            using (var app = Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
+            using (var app = TestApp.Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
             {
                 string hd = Done(app, "VID-CIMA", "videos/cima_hd_DONE.mp4");
                 app.Run("click btnHallMenu");
@@ -69,7 +69,7 @@ namespace Tests
             using (var app = Start())
             {
                 app.Run("click btnTutorialStart", "click btn2D", "wait 3");
-                OpenGallery(app);
+                app.OpenGallery();
                 Assert.False(app.Logged("[Firebase] event"));
                 Assert.False(app.Logged("[OneSignal]"));
             }
@@ -99,13 +99,13 @@ namespace Tests
         [Fact]
         public void Job16_LookingAround()
         {
-            using (var app = Hall())
+            using (var app = TestApp.Hall())
             {
                 // A drag across a quarter of the screen turns the view 90 degrees; the HUD follows.
                 app.Run("drag 960 540 1440 540");
                 Assert.Equal(270f, Yaw("MainCamera2D"), 1);
                 Assert.Equal(270f, Yaw("Hud"), 1);
-                OpenGallery(app);
+                app.OpenGallery();
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
                 Assert.Equal(-4.6f, app.Find("CanvasInfoItem").transform.localPosition.z, 2);
             }
@@ -161,7 +161,7 @@ namespace Tests
                 string file = Path.Combine(app.Data, "video.mp4");
                 app.Until(() => app.Logged("FILE CREATO CON SUCCESSO"));
                 Assert.True(app.Logged("ProgressChanged 100"));
-                Assert.Equal(new FileInfo(Path.Combine(Repo, "stubs/s3/bucket/content/videos/laguna_hd.mp4")).Length, new FileInfo(file).Length);
+                Assert.Equal(new FileInfo(Path.Combine(TestApp.Repo, "stubs/s3/bucket/content/videos/laguna_hd.mp4")).Length, new FileInfo(file).Length);
             }
         }
     }

@@ -16,16 +16,16 @@ namespace Tests
         public void MenuAndGalleryOrderingAnglesForOddAndEvenCounts()
         {
             // Release: five hall hotspots, 50 * 1.25 apart, alternating sides from 0
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             Assert.Equal("1|HS-FEATURED", MenuOrdina.instance.listaItems[0].name);
             Rules.Yaws(new[] { 0f, 62.5f, -62.5f, 125f, -125f }, MenuOrdina.instance.listaItems);
 
             // Galleries: 50 apart and centred, Dolomiti's two items and Sicilia's three
-            Rules.OpenGallery(app, "1|HS-FEATURED");
+            app.OpenGallery("1|HS-FEATURED");
             Rules.Yaws(new[] { -25f, 25f }, GalleryOrdina.instance.listaItems);
             app.Run("click CanvasHallGalleryInfo/btnControlHome");
-            Rules.Ready(app, "hall");
-            Rules.OpenGallery(app, "3|HS-MARE");
+            app.Ready("hall");
+            app.OpenGallery("3|HS-MARE");
             Assert.Equal("SICILIA", UI_Mgr.instance.txtGalleryTitle.text);
             Rules.Yaws(new[] { -50f, 0f, 50f }, GalleryOrdina.instance.listaItems);
 
@@ -33,7 +33,7 @@ namespace Tests
             app = new TestApp(1, testEnv: true);
             app.Host.Frame();
             app.Run("click btnTest");
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             Assert.Equal(2, MenuOrdina.instance.listaItems.Count);
             Rules.Yaws(new[] { -31.25f, 31.25f }, MenuOrdina.instance.listaItems);
         }
@@ -41,7 +41,7 @@ namespace Tests
         [Fact]
         public void HallMenuAnglesAndNotVREntries()
         {
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             app.Run("click btnHallMenu");
             menuPanelMgr menu = menuPanelMgr.instance;
             string[] all = { "voceClose", "voceInfo", "voceShare_notVR", "voceQRCode_notVR", "voceDeleteAll", "voceQuit" };
@@ -50,7 +50,7 @@ namespace Tests
             Rules.Yaws(new[] { 0f, 18f, 30f, 42f, 54f, 66f }, menu.elencoVociMenu);
 
             app.Run("tap 1900 20");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
             Assert.True(UI_Mgr.instance._isVR);
             app.Run("click btnHallMenu");
             Assert.Equal(new[] { "voceClose", "voceInfo", "voceDeleteAll", "voceQuit" }, menu.elencoVociMenuAttive.Select(g => g.name));
@@ -69,9 +69,9 @@ namespace Tests
         [Fact]
         public void ItemInfoButtonsForTooLargeDownloadingAndDownloaded()
         {
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             // VID-ETNA (99999999 MB): download and stream shown but unusable, no play, a warning for size
-            Rules.OpenGallery(app, "3|HS-MARE");
+            app.OpenGallery("3|HS-MARE");
             app.Run("click Etna in eruzione/Item1Video/btnInfo2D");
             GameObject download = app.Find("btnItemDownload");
             Assert.NotNull(download);
@@ -83,11 +83,11 @@ namespace Tests
             Assert.Null(app.Find("btnItemDelete"));
             Assert.Contains("Not enough space for download.", app.Find("txtAltreInfo").GetComponent<Text>().text);
             app.Run("click btnItemClose", "click CanvasHallGalleryInfo/btnControlHome");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
 
             // VID-CIMA from a server that takes the request and never answers: reopened during the
             // download, play shows progress and cannot be pressed, stop is offered
-            Rules.OpenGallery(app, "1|HS-FEATURED");
+            app.OpenGallery("1|HS-FEATURED");
             JSONParser.item cima = Rules.Item("VID-CIMA");
             string done = cima.local_content_path.Replace(".mp4", "_DONE.mp4");
             var silent = new TcpListener(IPAddress.Loopback, 0);
@@ -131,7 +131,7 @@ namespace Tests
         [Fact]
         public void PagingWrapsAroundMovesThePinAndBlends()
         {
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             Hotspot_Mgr hs = app.Find("1|HS-FEATURED/Item1Multi(Clone)").GetComponent<Hotspot_Mgr>();
             ItemMultiMaterial_Mgr item = hs.activeItem[0];
             _ItemInteraction it = item.GetComponent<_ItemInteraction>();
@@ -173,7 +173,7 @@ namespace Tests
         [Fact]
         public void CoverCacheHonoursItsVersionStamp()
         {
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             string cover = Rules.Item("GALLERY-DOLOMITI").local_cover_path;
             app.Until(() => File.Exists(cover) && PlayerPrefs.GetString(cover, "") == "1");
             Assert.Equal(File.ReadAllBytes(Rules.Bucket("content/covers/gallery_dolomiti.jpg")), File.ReadAllBytes(cover));
@@ -181,14 +181,14 @@ namespace Tests
             File.SetLastWriteTimeUtc(cover, old);
 
             // Same stamp: the cover is shown from the cached file, which is left alone
-            app = Rules.Hall(data: app.Data);
+            app = TestApp.Hall(data: app.Data);
             Material mat = app.Find("1|HS-FEATURED/Item1Multi(Clone)/Item1Gallery").GetComponent<Renderer>().material;
             app.Until(() => mat.GetTexture("_MainTex") != null);
             app.Run("wait 1");
             Assert.Equal(old, File.GetLastWriteTimeUtc(cover));
 
             // Another stamp: fetched and written again, with the catalogue's stamp stored
-            app = Rules.Hall(data: app.Data, beforeLoad: () => PlayerPrefs.SetString(cover, "0"));
+            app = TestApp.Hall(data: app.Data, beforeLoad: () => PlayerPrefs.SetString(cover, "0"));
             app.Until(() => File.Exists(cover) && File.GetLastWriteTimeUtc(cover) > old && PlayerPrefs.GetString(cover, "") == "1");
         }
 
@@ -196,7 +196,7 @@ namespace Tests
         public void MessagesOkAndYesNoShowTheirButtons()
         {
             var app = new TestApp(1);
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             UI_Mgr.instance.ShowMessage(0, "Title", "Text");
             Assert.Equal("Title", app.Find("pnlMESSAGS3D/txtTitle").GetComponent<TextMeshProUGUI>().text);
             Assert.NotNull(app.Find("btnMessageOk"));
@@ -216,7 +216,7 @@ namespace Tests
         public void LanguageTextsForIdsZeroToThree()
         {
             var app = new TestApp(1);
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             Languages l = Languages.instance;
             Func<string[]> texts = () => new[] { l.txtConfermaUscita.text, l.txtSi[0].text, l.txtPNo[1].text, l.txtNetworkRiprova.text,
                                                  l.txtTutorialInizia.text, l.txtConfermaEliminazioneFile[0].text };

@@ -10,53 +10,17 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>What the Rules* tests share: the repo, the S3 server, and waiting for a UI state.</summary>
+    /// <summary>What the Rules* tests share: the S3 server and the catalogue's items.</summary>
     static class Rules
     {
         public static readonly HttpClient Http = new HttpClient();
         public static string S3 { get { return Environment.GetEnvironmentVariable("S3_ENDPOINT"); } }
 
-        public static string Repo
-        {
-            get
-            {
-                string d = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(d, "VRApp.sln"))) d = Path.GetDirectoryName(d);
-                return d;
-            }
-        }
-
-        public static string Bucket(string key) { return Path.Combine(Repo, "stubs/s3/bucket", key); }
+        public static string Bucket(string key) { return Path.Combine(TestApp.Repo, "stubs/s3/bucket", key); }
 
         public static void Put(string key, byte[] body)
         {
             Http.PutAsync(S3 + "/vrapp/" + key, new ByteArrayContent(body)).Result.EnsureSuccessStatusCode();
-        }
-
-        /// <summary>Runs frames until the UI has settled in the state (fade finished).</summary>
-        public static void Ready(TestApp app, string state)
-        {
-            app.Host.Frame();
-            app.Until(() => UI_Mgr.instance._uiState == state && !_InterfaceCommon.instance.isLoading);
-            app.Run("wait 0.1");
-        }
-
-        /// <summary>A fresh launch taken to the hall in 2D or VR, with the category images loaded
-        /// (an item's info panel needs its gallery's one).</summary>
-        public static TestApp Hall(bool vr = false, string data = null, Action beforeLoad = null)
-        {
-            var app = new TestApp(1, data: data, beforeLoad: beforeLoad);
-            Ready(app, "scelta");
-            app.Run(vr ? "click btnVR" : "click btn2D");
-            Ready(app, "hall");
-            app.Until(() => UI_Mgr.instance.categoryImage != null && UI_Mgr.instance.categoryImage.Count >= 6);
-            return app;
-        }
-
-        public static void OpenGallery(TestApp app, string hotspot)
-        {
-            app.Run("click " + hotspot + "/Item1Gallery/btnInfo2D");
-            Ready(app, "hallgallery");
         }
 
         public static JSONParser.item Item(string id)
@@ -78,7 +42,7 @@ namespace Tests
         public void ParserBuildsPathsAndFoldersDropsDuplicateTagsAndSkipsMalformedGallery()
         {
             var app = new TestApp(1);
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             JSONParser.db_data db = JSONParser.instance.myDB;
             string contents = Application.persistentDataPath + "/WR/Contents/";
             Assert.Equal("https://cdn.example", db.resourceBasePath);
@@ -128,7 +92,7 @@ namespace Tests
             Rules.Put("db/rules/html.json", Encoding.UTF8.GetBytes(body));
             var app = new TestApp(1);
             JSONParser.instance.URL_DB_USED = "db/rules/html.json";
-            Rules.Ready(app, "noNetwork");
+            app.Ready("noNetwork");
             Assert.True(app.Logged("Il server risponde"));
             Assert.False(File.Exists(Path.Combine(app.Data, "SAVEDDATA/db.txt")));
             Assert.False(JSONParser.instance.dbReady);

@@ -31,10 +31,10 @@ namespace Tests
             Rules.Put(key, twoHours);
             try
             {
-                var app = Rules.Hall();
-                Rules.OpenGallery(app, "1|HS-FEATURED");
+                var app = TestApp.Hall();
+                app.OpenGallery("1|HS-FEATURED");
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D", "click btnItemPlayStream");
-                Rules.Ready(app, "playerVideo");
+                app.Ready("playerVideo");
                 Assert.Equal(7200000f, VCR_Mgr.instance.PlayingPlayer.Info.GetDurationMs());
 
                 // Labels: minutes always two digits, hours only when there are some
@@ -71,7 +71,7 @@ namespace Tests
 
                 // The top-left corner leaves the player for the hall and stops the video
                 app.Run("tap 20 1060");
-                Rules.Ready(app, "hall");
+                app.Ready("hall");
                 Assert.False(Video.IsPlaying());
             }
             finally
@@ -83,12 +83,12 @@ namespace Tests
         [Fact]
         public void VrControlsDispatchByButtonName()
         {
-            var app = Rules.Hall(vr: true);
+            var app = TestApp.Hall(vr: true);
             app.Run("gaze 1|HS-FEATURED/Item1Gallery", "wait 1.5");
-            Rules.Ready(app, "hallgallery");
+            app.Ready("hallgallery");
             app.Run("gaze Cima delle Dolomiti/Item1Video", "wait 1.5");
             app.Run("gaze btnItemPlayStream", "wait 1.5");
-            Rules.Ready(app, "playerVideo");
+            app.Ready("playerVideo");
             app.Run("gaze", "look 55 0");
             app.Run("gaze btnMenuControl", "wait 1.2");
             Assert.NotNull(app.Find("pnlControls"));
@@ -106,13 +106,13 @@ namespace Tests
             Assert.NotNull(app.Find("pnlMenuControls"));
             Assert.Null(app.Find("pnlControlSeek"));
             app.Run("gaze btnMenuControl", "wait 1.2", "gaze PlayerVR/pnlControls/btnControlHome", "wait 1.2");
-            Rules.Ready(app, "hallgallery");
+            app.Ready("hallgallery");
         }
 
         [Fact]
         public void GazeRingFiresOnceAndStaysFull()
         {
-            var app = Rules.Hall(vr: true);
+            var app = TestApp.Hall(vr: true);
             app.Run("gaze btnHallMenu", "wait 1.5");
             Assert.NotNull(app.Find("pnlHallMenu"));
             Assert.Null(app.Find("btnHallMenu"));
@@ -132,7 +132,7 @@ namespace Tests
         [Fact]
         public void HallButtonsIgnoredWhileAConfirmationOrTheInfoPanelIsOpen()
         {
-            var app = Rules.Hall();
+            var app = TestApp.Hall();
             app.Run("click btnHallMenu", "click btnInfo");
             app.Run("click btnHallMenuClose", "click btnShare", "click btnQuit", "click btnDeleteAllCache");
             Assert.NotNull(app.Find("pnlHallMenu"));
@@ -158,7 +158,7 @@ namespace Tests
         [Fact]
         public void PagingButtonsIgnoreGazeWhileTheInfoCanvasIsOpen()
         {
-            var app = Rules.Hall(vr: true);
+            var app = TestApp.Hall(vr: true);
             ItemMultiMaterial_Mgr item = app.Find("1|HS-FEATURED/Item1Multi(Clone)").GetComponent<Hotspot_Mgr>().activeItem[0];
             app.Run("click btnHallMenu", "click btnInfo");
             foreach (string b in new[] { "btnItemsUp", "btnItemsDown" })
@@ -175,62 +175,54 @@ namespace Tests
         public void CornerSwitchAndBackRules()
         {
             var app = new TestApp(1);
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             app.Run("tap 1900 20", "wait 3");
             Assert.Equal("scelta", UI_Mgr.instance._uiState);
             Assert.False(UI_Mgr.instance._isVR);
 
             app.Run("click btn2D");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
             app.Run("tap 20 1060", "wait 1");
             Assert.Equal("hall", UI_Mgr.instance._uiState);
             Assert.False(UI_Mgr.instance._isVR);
             app.Run("tap 1900 20");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
             Assert.True(UI_Mgr.instance._isVR);
             app.Run("tap 20 1060");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
             Assert.False(UI_Mgr.instance._isVR);
 
-            Rules.OpenGallery(app, "1|HS-FEATURED");
+            app.OpenGallery("1|HS-FEATURED");
             app.Run("tap 20 1060");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
 
             app.Run("click btnHallMenu", "click btnQRCode");
-            Rules.Ready(app, "qrcode");
+            app.Ready("qrcode");
             app.Run("tap 1900 20", "wait 3");
             Assert.Equal("qrcode", UI_Mgr.instance._uiState);
             Assert.False(UI_Mgr.instance._isVR);
             app.Run("tap 20 1060");
-            Rules.Ready(app, "hall");
+            app.Ready("hall");
 
-            // Escape: back to the hall, then out of VR, then the 2D hall quits
-            Rules.OpenGallery(app, "1|HS-FEATURED");
+            // Escape: from the gallery back to the hall (leaving VR and quitting are Job04's)
+            app.OpenGallery("1|HS-FEATURED");
             app.Run("key Escape");
-            Rules.Ready(app, "hall");
-            app.Run("tap 1900 20");
-            Rules.Ready(app, "hall");
-            app.Run("key Escape");
-            Rules.Ready(app, "hall");
-            Assert.False(UI_Mgr.instance._isVR);
-            Assert.False(app.Host.Quit);
-            app.Run("key Escape");
-            Assert.True(app.Host.Quit);
+            app.Ready("hall");
         }
 
         [Fact]
         public void QrCodeKeepsTheTextAfterTheLastColon()
         {
             var app = new TestApp(1);
-            Rules.Ready(app, "scelta");
+            app.Ready("scelta");
             app.Run("click btnQR");
-            Rules.Ready(app, "qrcode");
-            app.Run("webcam " + Path.Combine(Rules.Repo, "host/webcam/noqr.png"), "wait 3.5");
+            app.Ready("qrcode");
+            app.Run("webcam " + Path.Combine(TestApp.Repo, "host/webcam/noqr.png"), "wait 3.5");
             Assert.True(app.Logged("Nessun riconoscimento"));
             Assert.Equal("qrcode", UI_Mgr.instance._uiState);
-            app.Run("webcam " + Path.Combine(Rules.Repo, "host/webcam/qr.png"), "wait 3.5");
+            app.Run("webcam " + Path.Combine(TestApp.Repo, "host/webcam/qr.png"), "wait 3.5");
             Assert.True(app.Logged("vrapp:GALLERY-SICILIA"));
-            Rules.Ready(app, "hallgallery");
+            app.Ready("hallgallery");
             Assert.Equal("GALLERY-SICILIA", UI_Mgr.instance._galleryCode);
             Assert.Equal("SICILIA", UI_Mgr.instance.txtGalleryTitle.text);
         }

@@ -45,6 +45,44 @@ namespace Tests
 
         public GameObject Find(string path) { return Engine.FindActive(path).FirstOrDefault(); }
 
+        /// <summary>The checkout, for the sample files the tests read.</summary>
+        public static string Repo
+        {
+            get
+            {
+                string d = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(d, "VRApp.sln"))) d = Path.GetDirectoryName(d);
+                return d;
+            }
+        }
+
+        /// <summary>Runs frames until the UI has settled in the state (fade finished).</summary>
+        public void Ready(string state)
+        {
+            Host.Frame();
+            Until(() => UI_Mgr.instance._uiState == state && !_InterfaceCommon.instance.isLoading);
+            Run("wait 0.1");
+        }
+
+        /// <summary>A fresh launch taken to the hall in 2D or VR, with the category images loaded
+        /// (an item's info panel needs its gallery's one).</summary>
+        public static TestApp Hall(bool vr = false, string data = null, Action beforeLoad = null)
+        {
+            var app = new TestApp(1, data: data, beforeLoad: beforeLoad);
+            app.Ready("scelta");
+            app.Run("click btnTutorialStart", vr ? "click btnVR" : "click btn2D");
+            app.Ready("hall");
+            app.Until(() => UI_Mgr.instance.categoryImage != null && UI_Mgr.instance.categoryImage.Count >= 6);
+            return app;
+        }
+
+        /// <summary>From the hall, taps a gallery item and waits for its gallery.</summary>
+        public void OpenGallery(string hotspot = "1|HS-FEATURED")
+        {
+            Run("click " + hotspot + "/Item1Gallery/btnInfo2D");
+            Ready("hallgallery");
+        }
+
         public void Dispose() { }
     }
 }
