@@ -12,6 +12,8 @@ namespace Tests
             using (var app = TestApp.Hall())
             {
                 app.OpenGallery();
+                // The 4K panel shows once Video4K_Mgr's probe has played the bundled clip.
+                app.Until(() => Video4K_Mgr.instance.isDone);
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
                 Assert.Null(app.Find("btnItemPlay"));
                 Assert.NotNull(app.Find("pnl4K/btnItem4KDownload"));

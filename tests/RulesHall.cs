@@ -136,6 +136,8 @@ namespace Tests
             ItemMultiMaterial_Mgr item = hs.activeItem[0];
             _ItemInteraction it = item.GetComponent<_ItemInteraction>();
             Material mat = item.GetComponent<Renderer>().material;
+            // Paging wraps at the number of images loaded, so wait for the two sub-covers.
+            app.Until(() => item.elencoImages.Count == 3);
             Func<int[]> pins = () => hs.itemsPin.Select((t, i) => t.isOn ? i : -1).Where(i => i >= 0).ToArray();
             Assert.Equal(3, hs.itemsPin.Count);
             Assert.Equal(new[] { 0 }, pins());
