@@ -140,18 +140,19 @@ namespace Host
         /// <summary>The VR pointer leaves what it was on and enters go.</summary>
         public void Gaze(GameObject go)
         {
-            if (gazed)
-            {
-                if (gazed.GetComponent<EventTrigger>() != null) gazed.GetComponent<EventTrigger>().Fire(EventTriggerType.PointerExit);
-                if (gazed.GetComponent<VRInteractiveItem>() != null) gazed.GetComponent<VRInteractiveItem>().Out();
-            }
+            if (gazed) Point(gazed, false);
             gazed = go;
-            if (go != null)
-            {
-                if (go.GetComponent<EventTrigger>() != null) go.GetComponent<EventTrigger>().Fire(EventTriggerType.PointerEnter);
-                if (go.GetComponent<VRInteractiveItem>() != null) go.GetComponent<VRInteractiveItem>().Over();
-            }
+            if (go != null) Point(go, true);
             Frame();
+        }
+
+        static void Point(GameObject go, bool enter)
+        {
+            EventTrigger trigger = go.GetComponent<EventTrigger>();
+            if (trigger != null) trigger.Fire(enter ? EventTriggerType.PointerEnter : EventTriggerType.PointerExit);
+            VRInteractiveItem item = go.GetComponent<VRInteractiveItem>();
+            if (item != null && enter) item.Over();
+            else if (item != null) item.Out();
         }
 
         /// <summary>Mouse button 0 and one touch: down at the start, moved over steps frames, up at the end.</summary>

@@ -162,10 +162,11 @@ namespace UnityEngine
         /// OnDisable to what stopped being, stopping the coroutines of the latter.</summary>
         internal static void ChangeActivation(GameObject root, Action change)
         {
-            var before = root.Descendants().Where(g => g.activeInHierarchy).ToList();
+            var before = new HashSet<GameObject>(root.Descendants().Where(g => g.activeInHierarchy));
             change();
             var after = root.Descendants().Where(g => g.activeInHierarchy).ToList();
-            foreach (GameObject g in before.Where(g => !after.Contains(g)))
+            var stillActive = new HashSet<GameObject>(after);
+            foreach (GameObject g in before.Where(g => !stillActive.Contains(g)))
             {
                 foreach (Component c in g.components.ToArray())
                 {
