@@ -72,9 +72,9 @@ public class GalleryOrdina : MonoBehaviour {
   }
 
   /// <summary>
-  /// Downloads only when the version stored for this path differs; otherwise it loads the copy
-  /// cached in WR/Bgds. On any error both gallery materials get imgBgdDefault, and the stored
-  /// version is left unchanged.
+  /// Downloads when the version stored for this path differs or the cached file is missing;
+  /// otherwise it loads the copy cached in WR/Bgds. On any error both gallery materials get
+  /// imgBgdDefault, and the stored version is left unchanged.
   /// </summary>
   public IEnumerator ApplyBgdCover (string _bgdPath, string _backgroundVersion)
   {
@@ -88,7 +88,7 @@ public class GalleryOrdina : MonoBehaviour {
     string file_name = _bgdPath.Split (char.Parse("/"))[_bgdPath.Split (char.Parse("/")).Length - 1];
 
     WWW www;
-    if (backgroundVersion != _backgroundVersion)
+    if (backgroundVersion != _backgroundVersion || !System.IO.File.Exists (local_folder + file_name))
     {
       www = new WWW (AmazonS3Url.instance.prepareRequest(_bgdPath));
     }
@@ -107,8 +107,9 @@ public class GalleryOrdina : MonoBehaviour {
       yield break;
     }
 
-    UI_Mgr.instance.mtHomeBgdGallery.mainTexture = www.texture as Texture;
-    UI_Mgr.instance.mtHomeBgdGallerySfera.mainTexture = www.texture as Texture;
+    Texture bgd = www.texture;
+    UI_Mgr.instance.mtHomeBgdGallery.mainTexture = bgd;
+    UI_Mgr.instance.mtHomeBgdGallerySfera.mainTexture = bgd;
 
     // The version is saved only after the file is written, so a failed write leaves the next call
     // downloading again.

@@ -143,8 +143,9 @@ public class MenuOrdina : MonoBehaviour
 
 		Debug.Log("APPLICO IMMAGINE DI SFONDO NELLA HALL");
 
-		UI_Mgr.instance.mtHomeBgd.SetTexture("_MainTex", www.texture);
-		UI_Mgr.instance.mtHomeBgdSfera.SetTexture("_MainTex", www.texture);
+		Texture2D bgd = www.texture;
+		UI_Mgr.instance.mtHomeBgd.SetTexture("_MainTex", bgd);
+		UI_Mgr.instance.mtHomeBgdSfera.SetTexture("_MainTex", bgd);
 		System.IO.File.WriteAllBytes(Application.persistentDataPath + "/WR/bgd.jpg", www.bytes);
 
 		// The stamp is saved after the write, so a failed write keeps the old stamp and the next
@@ -167,7 +168,7 @@ public class MenuOrdina : MonoBehaviour
 	{
 		if (Input.GetKeyDown(KeyCode.S))
 		{
-			listaItems.Sort();
+			listaItems.Sort((a, b) => string.Compare(a.name, b.name));
 		}
 	}
 

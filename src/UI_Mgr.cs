@@ -403,9 +403,9 @@ public class UI_Mgr : MonoBehaviour
                     goItemInfoPanelSelected = null;
                 }
 
-                // The state is finished only once the player reports it is playing; if the file
-                // never opens, this loop does not end.
-                while (!VCR_Mgr.instance.PlayingPlayer.Control.IsPlaying())
+                // The state is finished once the player reports it is playing, or that the file
+                // could not be opened.
+                while (!VCR_Mgr.instance.PlayingPlayer.Control.IsPlaying() && VCR_Mgr.instance.PlayingPlayer.Control.GetLastError() == RenderHeads.Media.AVProVideo.ErrorCode.None)
                 {
                     yield return null;
                 }
@@ -830,11 +830,9 @@ public class UI_Mgr : MonoBehaviour
                         }
                         else
                         {
-                            // Items after the first four go to slot RoundToInt(k / 4f): k = 4..5
-                            // gives slot 1, k = 6..9 gives slot 2, k = 10..13 gives slot 3, and
-                            // from k = 14 the index is 4 or more, past the four slots filled
-                            // above.
-                            currHotspotMgr.myItemInteraction[Mathf.RoundToInt(k / 4f)].myItems.Add(currItems);
+                            // Items after the first four go to slot k % 4, so page p of the
+                            // panel shows items 4p to 4p + 3.
+                            currHotspotMgr.myItemInteraction[k % 4].myItems.Add(currItems);
                         }
                     }
                     else
@@ -965,9 +963,8 @@ public class UI_Mgr : MonoBehaviour
 
         foreach (JSONParser.gallery currItems in JSONParser.instance.myDB.gallerys)
         {
-            // Contains picks the first gallery whose id includes the code, so a short code can
-            // also match a longer id.
-            if (currItems.id.Contains(_id.Trim().ToUpper()))
+            // The gallery whose id is the code.
+            if (currItems.id == _id.Trim().ToUpper())
             {
                 yield return StartCoroutine(GalleryOrdina.instance.ApplyBgdCover(currItems.backgroundPath, currItems.backgroundVersion));
 
@@ -1127,7 +1124,9 @@ public class UI_Mgr : MonoBehaviour
         {
             Debug.Log("PREMUTO SU BACK ***********************");
             // Back returns to the hall from any other state; in the hall it leaves VR first, and
-            // only the 2D hall quits the app.
+            // only the 2D hall quits the app. Leaving the QR screen stops the camera.
+            if (_uiState == "qrcode")
+                WebcamTextureFix.instance.StopCamera();
             if (_uiState != "hall")
                 StartCoroutine(SetUIState("hall"));
             else if (_uiState == "hall" && _isVR)

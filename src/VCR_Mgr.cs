@@ -24,8 +24,8 @@ public class VCR_Mgr : MonoBehaviour
     private bool _wasPlayingOnScrub;
     public Slider _audioVolumeSlider;
     /// <summary>
-    /// Set only in Start from the player's volume, so the first slider callback with that value
-    /// does nothing.
+    /// Set in Start from the player's volume and on each change, so a callback that repeats the
+    /// value last set does nothing.
     /// </summary>
     private float _setAudioVolumeSliderValue;
     public Toggle _MuteToggle;
@@ -102,6 +102,7 @@ public class VCR_Mgr : MonoBehaviour
         if (PlayingPlayer && _audioVolumeSlider && _audioVolumeSlider.value != _setAudioVolumeSliderValue)
         {
             PlayingPlayer.Control.SetVolume(_audioVolumeSlider.value);
+            _setAudioVolumeSliderValue = _audioVolumeSlider.value;
         }
     }
 

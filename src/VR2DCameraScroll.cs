@@ -64,7 +64,7 @@ public class VR2DCameraScroll : MonoBehaviour {
                 dPosY = dPosY - 360;
         }
 
-        this.transform.localEulerAngles = new Vector3((this.transform.localEulerAngles.x - Input.gyro.rotationRateUnbiased.x) * 2,
+        this.transform.localEulerAngles = new Vector3(this.transform.localEulerAngles.x - Input.gyro.rotationRateUnbiased.x * 2,
             this.transform.localEulerAngles.y - Input.gyro.rotationRateUnbiased.y, 0);
     }
 }

@@ -57,17 +57,19 @@ public class WebcamGrab : MonoBehaviour {
     }
 
     /// <summary>
-    /// Leaves scan as it is; CatchQrCode clears it itself after a successful read.
+    /// Also ends scanning, so no stale frame is decoded after the camera stops.
     /// </summary>
     public void StopCamera()
     {
+        scan = false;
         if(webcamTexture.isPlaying)
             webcamTexture.Stop();
     }
 
     void CatchQrCode()
     {
-        // A new texture sized to the current camera frame is allocated on every attempt.
+        // A new texture sized to the current camera frame is made on every attempt and destroyed
+        // after it.
         Texture2D snap = new Texture2D(webcamTexture.width, webcamTexture.height);
         snap.SetPixels(webcamTexture.GetPixels());
         snap.Apply();
@@ -92,6 +94,7 @@ public class WebcamGrab : MonoBehaviour {
         {
             Debug.Log("Nessun riconoscimento");
         }
+        Destroy(snap);
     }
 
     // Update is called once per frame

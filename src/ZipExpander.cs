@@ -62,11 +62,18 @@ public class ZipExpander : MonoBehaviour
 
             Debug.Log("<color=white>[ZIP] CREO LA CARTELLA " + Application.persistentDataPath + "/" + folderName + "</color>");
             // The jar:file URL reads from inside the Android package, where bundled assets are not
-            // plain files.
-            WWW loadDB = new WWW("jar:file://" + Application.dataPath + "!/assets/" + folderName + "/" + fileName);
+            // plain files; the editor reads the folder under StreamingAssets.
+            WWW loadDB = new WWW(Application.isEditor ? "file://" + myFolder + "/" + fileName : "jar:file://" + Application.dataPath + "!/assets/" + folderName + "/" + fileName);
             if (loadDB != null)
             {
                 while (!loadDB.isDone) yield return 0;
+
+                // Without the package data nothing is marked done, so the next launch tries again.
+                if (!string.IsNullOrEmpty(loadDB.error))
+                {
+                    Debug.LogError("[ZIP] " + loadDB.error);
+                    yield break;
+                }
 
                 File.WriteAllBytes(Application.persistentDataPath + "/" + folderName + "/" + fileName, loadDB.bytes);
             }

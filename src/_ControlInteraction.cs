@@ -767,10 +767,9 @@ public class _ControlInteraction : MonoBehaviour
         if (UI_Mgr.instance._isVR == false)
             return;
 
-        // While a selected item is larger than the free disk space, all gaze on this button is
-        // ignored. This means a gaze that is already arming the ring is not cancelled by gazing
-        // away.
-        if (UI_Mgr.instance.goItemSelected != null && UI_Mgr.instance.goItemSelected.GetComponent<_ItemInteraction>().myItem.info_mb > SimpleDiskUtils.DiskUtils.CheckAvailableSpace(true))
+        // While a selected item is larger than the free disk space, gaze cannot arm its download
+        // buttons; leaving a button always disarms it.
+        if (gazedAt && (gameObject.name == "btnItemDownload" || gameObject.name == "btnItem4KDownload") && UI_Mgr.instance.goItemSelected != null && UI_Mgr.instance.goItemSelected.GetComponent<_ItemInteraction>().myItem.info_mb > SimpleDiskUtils.DiskUtils.CheckAvailableSpace(true))
             return;
 
         // The paging buttons, named as in the dispatcher, ignore gaze while an info panel is open.

@@ -407,7 +407,7 @@ public class _ItemInteraction : MonoBehaviour
             {
                 uiInfoMgr.goBtn4KDelete.SetActive(false);
                 uiInfoMgr.goBtn4KPlay.SetActive(isDownloading_4k);
-                uiInfoMgr.goBtn4KPlay.GetComponent<Button>().interactable = isDownloading_4k;
+                uiInfoMgr.goBtn4KPlay.GetComponent<Button>().interactable = !isDownloading_4k;
                 uiInfoMgr.goBtn4KDownload.SetActive(!isDownloading_4k);
                 uiInfoMgr.goBtn4KDownload.GetComponent<Button>().interactable = !isDownloading_4k;
                 uiInfoMgr.goBtn4KStopDownload.SetActive(isDownloading_4k);
@@ -503,9 +503,9 @@ public class _ItemInteraction : MonoBehaviour
 
                     isCoverLoaded = true;
                 }
-                // The bytes are saved and the timestamp recorded only when no file exists. A cover
-                // read from the local cache is not written again.
-                if (!File.Exists(myItem.local_cover_path))
+                // The bytes are saved and the timestamp recorded only when no file exists and the
+                // request succeeded. A cover read from the local cache is not written again.
+                if (!File.Exists(myItem.local_cover_path) && string.IsNullOrEmpty(wwwCover.error))
                 {
                     File.WriteAllBytes(myItem.local_cover_path, wwwCover.bytes);
                     PlayerPrefs.SetString(myItem.local_cover_path, myItem.local_cover_timestamp);
@@ -586,7 +586,7 @@ public class _ItemInteraction : MonoBehaviour
                         GetComponent<ItemMultiMaterial_Mgr>().elencoImages[subCoverID] = wwwSubCover.texture;
                     }
 
-                    if (!File.Exists(myItems[subCoverID].local_cover_path))
+                    if (!File.Exists(myItems[subCoverID].local_cover_path) && string.IsNullOrEmpty(wwwSubCover.error))
                     {
                         File.WriteAllBytes(myItems[subCoverID].local_cover_path, wwwSubCover.bytes);
                     }
@@ -853,7 +853,7 @@ public class _ItemInteraction : MonoBehaviour
     {
         // Gives the fraction shown on the play button. For example, 25 MB received out of 100 MB
         // gives 0.25, shown as 25%.
-        progressDownload = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+        progressDownload = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / (float)e.TotalBytesToReceive : 0;
     }
 
     /// <summary>
@@ -930,7 +930,7 @@ public class _ItemInteraction : MonoBehaviour
 
     void ProgressChanged_4k(object sender, DownloadProgressChangedEventArgs e)
     {
-        progressDownload_4k = (float)e.BytesReceived / (float)e.TotalBytesToReceive;
+        progressDownload_4k = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / (float)e.TotalBytesToReceive : 0;
     }
 
     void Completed_4k(object sender, System.ComponentModel.AsyncCompletedEventArgs e)

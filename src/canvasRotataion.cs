@@ -33,14 +33,14 @@ public class canvasRotataion : MonoBehaviour {
 
         }
 
+        enabled = true;
         if(goRestrictions != null && goRestrictions.Length > 0 && UI_Mgr.instance._isVR) {
 
             foreach(GameObject go in goRestrictions) {
 
                 if(go != null && go.activeSelf) {
 
-                    // Once any restriction object is seen active in VR, rotation stays disabled;
-                    // nothing here turns it back on.
+                    // While any restriction object is active in VR, rotation is disabled.
                     enabled = false;
 
                 }
@@ -53,9 +53,9 @@ public class canvasRotataion : MonoBehaviour {
 
             // DITANCE TARGET->CANVAS
             float _dist = Quaternion.Angle(transform.rotation, UI_Mgr.instance.goMainCameraVR.transform.rotation);
-            // Keeps the canvas yaw within 50 degrees either side of the VR camera, easing toward
-            // that range at a rate of 5 per second.
-            angleY = Mathf.LerpAngle(angleY, Mathf.Clamp(transform.localEulerAngles.y, UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y - 50, UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y + 50), Time.deltaTime * 5);
+            // Keeps the canvas yaw within 50 degrees either side of the VR camera, measured across
+            // 0/360, easing toward that range at a rate of 5 per second.
+            angleY = Mathf.LerpAngle(angleY, UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y + Mathf.Clamp(Mathf.DeltaAngle(UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y, transform.localEulerAngles.y), -50, 50), Time.deltaTime * 5);
 
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, angleY, 0);
             return;

@@ -37,13 +37,19 @@ public class main : MonoBehaviour {
 	{
 		progressPercent = e.ProgressPercentage;
 		// Fraction from 0 to 1. For example, 5,000,000 of 20,000,000 bytes gives 0.25.
-		progressDownload = (float)e.BytesReceived / e.TotalBytesToReceive;
+		progressDownload = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / e.TotalBytesToReceive : 0;
 		Debug.Log ("ProgressChanged " + progressPercent + " ** " + progressDownload);
 	}
 
 	void Completed (object sender, AsyncCompletedEventArgs e)
 	{
 		isDownloading = false;
+		((WebClient)sender).Dispose();
+		if (e.Cancelled || e.Error != null)
+		{
+			Debug.LogError ("<color=red>DOWNLOAD FALLITO</color> " + e.Error);
+			return;
+		}
 		Debug.Log ("<color=orange>FILE CREATO CON SUCCESSO</color>");
 	}
 

@@ -68,10 +68,9 @@ public class menuPanelMgr : MonoBehaviour {
 
         int count = 0;
 
-        // Angles are assigned over all children by their position in the full list, not just the
-        // active ones: child 0 keeps its angle, child 1 gets 18, child 2 gets 30, then 12 more per
-        // child.
-        foreach(GameObject go in elencoVociMenu) {
+        // Angles are assigned over the active children by their position in that list: the first
+        // keeps its angle, the second gets 18, the third 30, then 12 more per child.
+        foreach(GameObject go in elencoVociMenuAttive) {
 
             if (count == 1) {
 

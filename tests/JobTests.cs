@@ -123,6 +123,10 @@ namespace Tests
                 Assert.Equal(64, app.Find("3|HS-MARE/Item1Gallery").GetComponent<Renderer>().material.mainTexture.width);
                 Assert.Equal(128, app.Find("BgdPlane").GetComponent<Renderer>().sharedMaterial.mainTexture.width);
                 Assert.True(File.Exists(Path.Combine(app.Data, "WR/bgd.jpg")));
+                // S sorts the panels by name
+                app.Run("key S");
+                Assert.False(app.Logged("InvalidOperationException"));
+                Assert.Equal(MenuOrdina.instance.listaItems.Select(g => g.name).OrderBy(n => n), MenuOrdina.instance.listaItems.Select(g => g.name));
             }
         }
 
@@ -202,12 +206,14 @@ namespace Tests
                 Assert.Equal("Etna in eruzione", app.Find("CanvasInfoItem/txtTitolo").GetComponent<Text>().text);
                 Assert.Contains("Not enough space", app.Find("CanvasInfoItem/txtAltreInfoSize").GetComponent<Text>().text);
                 Assert.False(app.Find("CanvasInfoItem/btnItemDownload").GetComponent<Button>().interactable);
+                // Its close button still takes the gaze
+                app.Run("gaze", "gaze Etna in eruzione/CanvasInfoItem/btnItemClose", "wait 1.5");
+                Assert.Null(app.Find("Etna in eruzione/CanvasInfoItem"));
                 // An item that fits: its size, and the download and stream buttons usable.
                 app.Run("gaze", "gaze Valle dei Templi/Item1Image", "wait 1.5");
                 Assert.Equal("Valle dei Templi", app.Find("Valle dei Templi/CanvasInfoItem/txtTitolo").GetComponent<Text>().text);
                 Assert.EndsWith("MB", app.Find("Valle dei Templi/CanvasInfoItem/txtAltreInfoSize").GetComponent<Text>().text);
                 Assert.True(app.Find("Valle dei Templi/CanvasInfoItem/btnItemDownload").GetComponent<Button>().interactable);
-                Assert.Null(app.Find("Etna in eruzione/CanvasInfoItem"));
             }
         }
 

@@ -53,8 +53,16 @@ namespace Tests
                 t0 = time.text;
                 app.Run("wait 1");
                 Assert.Equal(t0, time.text);
+                app.Run("slide sldVolume 0.3", "slide sldVolume 1");
+                Assert.Equal(1f, control.GetVolume());
                 app.Run("click btnPlay2D", "wait 30");
                 Assert.Equal("hallgallery", UI_Mgr.instance._uiState);
+                // The stored file gone before play: the player opens empty and the fade ends
+                app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
+                File.Delete(Done(app, "VID-CIMA", "videos/cima_hd_DONE.mp4"));
+                app.Run("click btnItemPlay");
+                app.Ready("playerVideo");
+                Assert.False(control.IsPlaying());
             }
         }
 

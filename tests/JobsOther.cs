@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -109,6 +110,18 @@ namespace Tests
                 app.Run("click Cima delle Dolomiti/Item1Video/btnInfo2D");
                 Assert.Equal(-4.6f, app.Find("CanvasInfoItem").transform.localPosition.z, 2);
             }
+            using (var app = TestApp.Hall(vr: true))
+            {
+                app.Run("click btnHallMenu", "click btnInfo", "wait 0.2", "click btnBack", "look 0 90", "wait 0.2");
+                Assert.Equal(90f, Yaw("Hud"), 1);
+            }
+            using (var app = new TestApp(2))
+            {
+                // A still gyro leaves the rig's pitch as it is
+                app.Find("CameraRig").transform.localEulerAngles = new Vector3(10, 0, 0);
+                app.Run("wait 0.3");
+                Assert.Equal(10f, app.Find("CameraRig").transform.localEulerAngles.x, 1);
+            }
         }
 
         [Fact]
@@ -163,6 +176,17 @@ namespace Tests
                 Assert.True(app.Logged("ProgressChanged 100"));
                 Assert.Equal(new FileInfo(Path.Combine(TestApp.Repo, "stubs/s3/bucket/content/videos/laguna_hd.mp4")).Length, new FileInfo(file).Length);
             }
+            string endpoint = Environment.GetEnvironmentVariable("S3_ENDPOINT");
+            Environment.SetEnvironmentVariable("S3_ENDPOINT", "http://127.0.0.1:9");
+            try
+            {
+                using (var app = new TestApp(2))
+                {
+                    app.Until(() => app.Logged("DOWNLOAD FALLITO"));
+                    Assert.False(app.Logged("FILE CREATO CON SUCCESSO"));
+                }
+            }
+            finally { Environment.SetEnvironmentVariable("S3_ENDPOINT", endpoint); }
         }
     }
 }

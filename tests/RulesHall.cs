@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,8 +47,8 @@ namespace Tests
             menuPanelMgr menu = menuPanelMgr.instance;
             string[] all = { "voceClose", "voceInfo", "voceShare_notVR", "voceQRCode_notVR", "voceDeleteAll", "voceQuit" };
             Assert.Equal(all, menu.elencoVociMenuAttive.Select(g => g.name));
-            // Angles by place in the whole list, hidden entries included
-            Rules.Yaws(new[] { 0f, 18f, 30f, 42f, 54f, 66f }, menu.elencoVociMenu);
+            // Angles by place among the active entries
+            Rules.Yaws(new[] { 0f, 18f, 30f, 42f, 54f, 66f }, menu.elencoVociMenuAttive);
 
             app.Run("tap 1900 20");
             app.Ready("hall");
@@ -57,7 +58,7 @@ namespace Tests
             Assert.Null(app.Find("btnShare"));
             Assert.Null(app.Find("btnQRCode"));
             Assert.NotNull(app.Find("btnDeleteAllCache"));
-            Rules.Yaws(new[] { 0f, 18f, 30f, 42f, 54f, 66f }, menu.elencoVociMenu);
+            Rules.Yaws(new[] { 0f, 18f, 30f, 42f }, menu.elencoVociMenuAttive);
         }
 
         static bool Usable(TestApp app, string name)
@@ -170,6 +171,36 @@ namespace Tests
             Assert.Equal(2, item.itemActivedID);
             Assert.Equal(new[] { 2 }, pins());
             Assert.Equal("GALLERY-SICILIA", it.myItem.id);
+
+            // A multi-scroll panel of fifteen items deals them to its four slots in turn
+            string key = "db/release/db.json";
+            JsonNode db = JsonNode.Parse(File.ReadAllText(Rules.Bucket(key)));
+            JsonNode many = db["hotspots"][1].DeepClone();
+            many["id"] = "HS-MOLTI";
+            many["type"] = "multi-scroll";
+            JsonArray items = new JsonArray();
+            for (int i = 0; i < 15; i++)
+            {
+                JsonNode g = many["resources"][0].DeepClone();
+                g["id"] = "GALLERY-N" + i;
+                g["priority"] = (i + 1).ToString();
+                items.Add(g);
+            }
+            many["resources"] = items;
+            db["hotspots"].AsArray().Add(many);
+            Rules.Put(key, System.Text.Encoding.UTF8.GetBytes(db.ToJsonString()));
+            try
+            {
+                app = TestApp.Hall();
+                hs = app.Find("2|HS-MOLTI/Item4Multi(Clone)").GetComponent<Hotspot_Mgr>();
+                Assert.Equal(new[] { 4, 4, 4, 3 }, hs.myItemInteraction.Select(s => s.myItems.Count));
+                Assert.Equal(new[] { "GALLERY-N1", "GALLERY-N5", "GALLERY-N9", "GALLERY-N13" }, hs.myItemInteraction[1].myItems.Select(s => s.id));
+                Assert.Equal(4, hs.itemsPin.Count);
+            }
+            finally
+            {
+                Rules.Put(key, File.ReadAllBytes(Rules.Bucket(key)));
+            }
         }
 
         [Fact]
@@ -192,6 +223,24 @@ namespace Tests
             // Another stamp: fetched and written again, with the catalogue's stamp stored
             app = TestApp.Hall(data: app.Data, beforeLoad: () => PlayerPrefs.SetString(cover, "0"));
             app.Until(() => File.Exists(cover) && File.GetLastWriteTimeUtc(cover) > old && PlayerPrefs.GetString(cover, "") == "1");
+
+            // A cover the server does not have: nothing is cached, so the next run asks again
+            string key = "content/covers/gallery_roma.jpg";
+            Rules.Http.DeleteAsync(Rules.S3 + "/vrapp/" + key).Result.EnsureSuccessStatusCode();
+            try
+            {
+                app = TestApp.Hall();
+                string roma = Rules.Item("GALLERY-ROMA").local_cover_path;
+                string toscana = Rules.Item("GALLERY-TOSCANA").local_cover_path;
+                app.Until(() => File.Exists(toscana));
+                app.Run("wait 1");
+                Assert.False(File.Exists(roma));
+                Assert.False(PlayerPrefs.HasKey(roma));
+            }
+            finally
+            {
+                Rules.Put(key, File.ReadAllBytes(Rules.Bucket(key)));
+            }
         }
 
         [Fact]

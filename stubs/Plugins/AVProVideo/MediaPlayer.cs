@@ -65,6 +65,8 @@ namespace RenderHeads.Media.AVProVideo
         void SetPlaybackRate(float rate);
         float GetCurrentTimeMs();
         void CloseVideo();
+        /// <summary>LoadFailed once the media could not be opened, until the next open or close.</summary>
+        ErrorCode GetLastError();
     }
 
     public interface IMediaInfo
@@ -93,6 +95,7 @@ namespace RenderHeads.Media.AVProVideo
         private double timeMs, durationMs;
         private float rate = 1f, volume = 1f;
         private bool muted;
+        private ErrorCode lastError;
         private readonly List<MediaPlayerEvent.EventType> pending = new List<MediaPlayerEvent.EventType>();
 
         public IMediaControl Control { get { return this; } }
@@ -144,6 +147,7 @@ namespace RenderHeads.Media.AVProVideo
             loading = null;
             ready = playing = playWhenReady = started = false;
             timeMs = durationMs = 0;
+            lastError = ErrorCode.None;
             pending.Clear();
         }
 
@@ -172,6 +176,7 @@ namespace RenderHeads.Media.AVProVideo
                     Exception e = done.Exception != null ? done.Exception.GetBaseException() : null;
                     Debug.Log("[AVProVideo] cannot open " + m_VideoPath + ": " + (e != null ? e.Message : "cancelled"));
                     playWhenReady = false;
+                    lastError = ErrorCode.LoadFailed;
                     pending.Add(MediaPlayerEvent.EventType.Error);
                 }
             }
@@ -277,6 +282,11 @@ namespace RenderHeads.Media.AVProVideo
         void IMediaControl.CloseVideo()
         {
             CloseVideo();
+        }
+
+        ErrorCode IMediaControl.GetLastError()
+        {
+            return lastError;
         }
 
         float IMediaInfo.GetDurationMs()
