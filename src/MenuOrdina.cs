@@ -137,7 +137,7 @@ public class MenuOrdina : MonoBehaviour
 		// On error the textures and the cache are left as they were.
 		if (!string.IsNullOrEmpty(www.error))
 		{
-			Debug.LogError(string.Concat("[ApplyBgdCover] ",www.error));
+			Debug.LogError("[ApplyBgdCover] " + www.error);
 			yield break;
 		}
 

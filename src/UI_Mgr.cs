@@ -266,7 +266,7 @@ public class UI_Mgr : MonoBehaviour
 
         // By default the image streams from the signed remote URL and is replaced by the local
         // file only once it has been downloaded.
-        string contentPath = "" + AmazonS3Url.instance.prepareRequest(goItemSelected.GetComponent<_ItemInteraction>().myItem.remote_content_path);
+        string contentPath = AmazonS3Url.instance.prepareRequest(goItemSelected.GetComponent<_ItemInteraction>().myItem.remote_content_path);
 
         if (goItemSelected.GetComponent<_ItemInteraction>().myItem.local_content_downloaded)
         {
@@ -287,7 +287,7 @@ public class UI_Mgr : MonoBehaviour
             yield break;
         }
 
-        Debug.Log("<color=orange>Faccio lo show di </color>" + Application.persistentDataPath + "" + contentPath);
+        Debug.Log("<color=orange>Faccio lo show di </color>" + Application.persistentDataPath + contentPath);
 
         goSpheraImage.GetComponent<Renderer>().material.mainTexture = www.texture;
     }

@@ -660,7 +660,7 @@ public class _ControlInteraction : MonoBehaviour
         float _duration = VCR_Mgr.instance.PlayingPlayer.Info.GetDurationMs();
         // The parent's name must parse as a percentage. For example, a parent named "25" on a
         // 200000 ms video seeks to 50000 ms. A name that is not a number makes float.Parse throw.
-        VCR_Mgr.instance.PlayingPlayer.Control.SeekFast(float.Parse((transform.parent.transform).name) * _duration / 100);
+        VCR_Mgr.instance.PlayingPlayer.Control.SeekFast(float.Parse(transform.parent.name) * _duration / 100);
 
     }
     public void OnBtn_ControlVideoFFW()

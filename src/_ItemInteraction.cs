@@ -179,7 +179,7 @@ public class _ItemInteraction : MonoBehaviour
             {
                 File.Delete(myItem.local_cover_path);
             }
-            wwwCover = new WWW(string.Empty + AmazonS3Url.instance.prepareRequest(myItem.remote_cover_path)); 
+            wwwCover = new WWW(AmazonS3Url.instance.prepareRequest(myItem.remote_cover_path)); 
         }
         else
         {
@@ -195,7 +195,7 @@ public class _ItemInteraction : MonoBehaviour
                 {
                     File.Delete(myItem.local_image_category_path);
                 }
-                wwwCategory = new WWW(string.Empty + AmazonS3Url.instance.prepareRequest(myItem.remote_image_category_path));
+                wwwCategory = new WWW(AmazonS3Url.instance.prepareRequest(myItem.remote_image_category_path));
             }
             else
             {
@@ -233,7 +233,7 @@ public class _ItemInteraction : MonoBehaviour
             // Sub-covers are reused whenever the file exists, with no timestamp check.
             if (!File.Exists(myItems[index].local_cover_path))
             {
-                wwwSubCover = new WWW(string.Empty + AmazonS3Url.instance.prepareRequest(item.remote_cover_path));
+                wwwSubCover = new WWW(AmazonS3Url.instance.prepareRequest(item.remote_cover_path));
             }
             else
             {
@@ -467,7 +467,7 @@ public class _ItemInteraction : MonoBehaviour
         {
             // Under a "Circle" parent the item eases toward scale 3.5 while gazed and back to 3
             // otherwise. It shrinks twice as fast as it grows.
-            if (transform.parent.transform.name.Contains("Circle"))
+            if (transform.parent.name.Contains("Circle"))
             {
                 if (onItem)
                 {
@@ -834,7 +834,7 @@ public class _ItemInteraction : MonoBehaviour
         uiInfoMgr.goBtnDownload.GetComponent<Button>().interactable = false;
         uiInfoMgr.goBtnPlay.GetComponent<Button>().interactable = false;
 
-        webClient.DownloadFileAsync(new System.Uri(string.Empty + AmazonS3Url.instance.prepareRequest(url_remote_video)), url_local_video);
+        webClient.DownloadFileAsync(new System.Uri(AmazonS3Url.instance.prepareRequest(url_remote_video)), url_local_video);
         yield return null;
     }
 
@@ -853,7 +853,7 @@ public class _ItemInteraction : MonoBehaviour
     {
         // Gives the fraction shown on the play button. For example, 25 MB received out of 100 MB
         // gives 0.25, shown as 25%.
-        progressDownload = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / (float)e.TotalBytesToReceive : 0;
+        progressDownload = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / e.TotalBytesToReceive : 0;
     }
 
     /// <summary>
@@ -916,7 +916,7 @@ public class _ItemInteraction : MonoBehaviour
         uiInfoMgr.goBtn4KDownload.GetComponent<Button>().interactable = false;
         uiInfoMgr.goBtn4KPlay.GetComponent<Button>().interactable = false;
 
-        webClient_4k.DownloadFileAsync(new System.Uri(string.Empty + AmazonS3Url.instance.prepareRequest(url_remote_video)), url_local_video);
+        webClient_4k.DownloadFileAsync(new System.Uri(AmazonS3Url.instance.prepareRequest(url_remote_video)), url_local_video);
         yield return null;
     }
 
@@ -930,7 +930,7 @@ public class _ItemInteraction : MonoBehaviour
 
     void ProgressChanged_4k(object sender, DownloadProgressChangedEventArgs e)
     {
-        progressDownload_4k = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / (float)e.TotalBytesToReceive : 0;
+        progressDownload_4k = e.TotalBytesToReceive > 0 ? (float)e.BytesReceived / e.TotalBytesToReceive : 0;
     }
 
     void Completed_4k(object sender, System.ComponentModel.AsyncCompletedEventArgs e)

@@ -29,7 +29,7 @@ public class main : MonoBehaviour {
 		client.DownloadProgressChanged += ProgressChanged;
 		// DownloadFileAsync returns at once, so the coroutine ends after one frame. Progress and
 		// completion arrive only through the event handlers.
-		client.DownloadFileAsync(new System.Uri ("" + uri), Application.persistentDataPath + "/video.mp4");
+		client.DownloadFileAsync(new System.Uri (uri), Application.persistentDataPath + "/video.mp4");
 		yield return null;
 	}
 
