@@ -47,11 +47,8 @@ public class GalleryOrdina : MonoBehaviour {
     {
       listaItems.Add( tr.gameObject );
     }
-    float angleBtw = 180f / listaItems.Count;
-    angleBtw = 50;
-    bool pari = listaItems.Count % 2 == 1;
-    float middle = Mathf.RoundToInt( listaItems.Count / 2f - (pari?.2f:0) );
-    middle = (listaItems.Count - 1) / 2f;
+    float angleBtw = 50;
+    float middle = (listaItems.Count - 1) / 2f;
     int id = 0;
     foreach (GameObject go in listaItems)
     {

@@ -113,9 +113,6 @@ public class MenuScroll : MonoBehaviour
 			}
 			else if (Input.GetMouseButton(0))
 			{
-				Rect r = itemsContainer.rect;
-				Vector3 posMouse;
-				Vector2 posMouse2 = new Vector2(0, 24);
 
 				if(RectTransformUtility.RectangleContainsScreenPoint(itemsContainer, new Vector2(Input.mousePosition.x, Input.mousePosition.y)))
 				{

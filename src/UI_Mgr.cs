@@ -608,7 +608,6 @@ public class UI_Mgr : MonoBehaviour
 			PlayerPrefs.DeleteKey ("tutorialoff");
 		}
 
-        bool localDB = false;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         goGvrEventSystem.SetActive(false);
