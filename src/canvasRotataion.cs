@@ -11,7 +11,7 @@ public class canvasRotataion : MonoBehaviour {
     public bool stayVisible;
     float angleY;
 
-    bool enabled = true;
+    bool rotationEnabled = true;
 
     // Use this for initialization
 	void Start () {
@@ -33,7 +33,7 @@ public class canvasRotataion : MonoBehaviour {
 
         }
 
-        enabled = true;
+        rotationEnabled = true;
         if(goRestrictions != null && goRestrictions.Length > 0 && UI_Mgr.instance._isVR) {
 
             foreach(GameObject go in goRestrictions) {
@@ -41,7 +41,7 @@ public class canvasRotataion : MonoBehaviour {
                 if(go != null && go.activeSelf) {
 
                     // While any restriction object is active in VR, rotation is disabled.
-                    enabled = false;
+                    rotationEnabled = false;
 
                 }
 
@@ -49,10 +49,8 @@ public class canvasRotataion : MonoBehaviour {
 
         }
 
-        if(!enabled && stayVisible) {
+        if(!rotationEnabled && stayVisible) {
 
-            // DITANCE TARGET->CANVAS
-            float _dist = Quaternion.Angle(transform.rotation, UI_Mgr.instance.goMainCameraVR.transform.rotation);
             // Keeps the canvas yaw within 50 degrees either side of the VR camera, measured across
             // 0/360, easing toward that range at a rate of 5 per second.
             angleY = Mathf.LerpAngle(angleY, UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y + Mathf.Clamp(Mathf.DeltaAngle(UI_Mgr.instance.goMainCameraVR.transform.localEulerAngles.y, transform.localEulerAngles.y), -50, 50), Time.deltaTime * 5);
@@ -60,7 +58,7 @@ public class canvasRotataion : MonoBehaviour {
             transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, angleY, 0);
             return;
         
-        }else if(!enabled) {
+        }else if(!rotationEnabled) {
 
             return;
 

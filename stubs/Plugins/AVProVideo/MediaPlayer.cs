@@ -91,7 +91,7 @@ namespace RenderHeads.Media.AVProVideo
         private Task<double> loading;          // the duration being read, ms
         [NonSerialized]
         private CancellationTokenSource cancel;
-        private bool ready, playing, playWhenReady, started;
+        private bool ready, playing, playWhenReady, startRaised;
         private double timeMs, durationMs;
         private float rate = 1f, volume = 1f;
         private bool muted;
@@ -145,7 +145,7 @@ namespace RenderHeads.Media.AVProVideo
                 cancel.Cancel();
             cancel = null;
             loading = null;
-            ready = playing = playWhenReady = started = false;
+            ready = playing = playWhenReady = startRaised = false;
             timeMs = durationMs = 0;
             lastError = ErrorCode.None;
             pending.Clear();
@@ -204,9 +204,9 @@ namespace RenderHeads.Media.AVProVideo
             // At the end this finishes again on the next frame.
             playWhenReady = false;
             playing = true;
-            if (!started)
+            if (!startRaised)
             {
-                started = true;
+                startRaised = true;
                 pending.Add(MediaPlayerEvent.EventType.Started);
             }
         }
