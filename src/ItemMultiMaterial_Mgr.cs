@@ -51,37 +51,33 @@ public class ItemMultiMaterial_Mgr : MonoBehaviour {
   /// </summary>
   public void OnBtn_NextImage ()
   {
-    {
-      // Presses are ignored until the current blend has finished.
-      if (isChanging) return;
-      isChanging = true;
+    // Presses are ignored until the current blend has finished.
+    if (isChanging) return;
+    isChanging = true;
 
-      // Alternates the slot for the new image. True writes _TexMat2 and blends toward 1, false
-      // writes _TexMat1 and blends toward 0, so the fade always starts from the image already
-      // shown.
-      _sali = !_sali;
+    // Alternates the slot for the new image. True writes _TexMat2 and blends toward 1, false
+    // writes _TexMat1 and blends toward 0, so the fade always starts from the image already
+    // shown.
+    _sali = !_sali;
 
-      itemActivedID++;
-      // Wraps around: with 3 images, index 2 goes to 0.
-      if (itemActivedID > elencoImages.Count - 1) itemActivedID = 0;
+    itemActivedID++;
+    // Wraps around: with 3 images, index 2 goes to 0.
+    if (itemActivedID > elencoImages.Count - 1) itemActivedID = 0;
 
-      StartCoroutine( CambiaTexture("next") );
-    }
+    StartCoroutine( CambiaTexture("next") );
   }
 
   public void OnBtn_PrewImage ()
   {
-    {
-      if (isChanging) return;
-      isChanging = true;
+    if (isChanging) return;
+    isChanging = true;
 
-      _sali = !_sali;
-      itemActivedID--;
-      // Wraps backwards: with 3 images, index 0 goes to 2.
-      if (itemActivedID < 0) itemActivedID = elencoImages.Count - 1;
+    _sali = !_sali;
+    itemActivedID--;
+    // Wraps backwards: with 3 images, index 0 goes to 2.
+    if (itemActivedID < 0) itemActivedID = elencoImages.Count - 1;
 
-      StartCoroutine( CambiaTexture("prew") );
-    }
+    StartCoroutine( CambiaTexture("prew") );
   }
 
   IEnumerator CambiaTexture (string _direction)
