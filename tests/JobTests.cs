@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>One test per job of ../shared/DESIGN.md, driven as the host drives the app.</summary>
+    /// <summary>One test per job the app offers, driven as the host drives the app.</summary>
     public partial class JobTests
     {
         /// <summary>Scene 1 up to the choice screen with the catalogue loaded.</summary>
@@ -38,7 +38,7 @@ namespace Tests
         static float Yaw(string path) { return Engine.FindActive(path).First().transform.localEulerAngles.y; }
 
         [Fact]
-        public void Job01_Consent()
+        public void Consent()
         {
             string data;
             using (var app = new TestApp(0))
@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job02_Catalogue()
+        public void Catalogue()
         {
             string data;
             using (var app = Start())
@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job03_Hall()
+        public void Hall()
         {
             using (var app = TestApp.Hall())
             {
@@ -131,7 +131,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job04_Modes()
+        public void Modes()
         {
             using (var app = TestApp.Hall(vr: true))
             {
@@ -166,7 +166,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job05_Paging()
+        public void Paging()
         {
             using (var app = TestApp.Hall())
             {
@@ -189,7 +189,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_ItemInfo()
+        public void ItemInfo()
         {
             using (var app = TestApp.Hall(vr: true))
             {
@@ -218,7 +218,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job07_Gallery()
+        public void Gallery()
         {
             using (var app = TestApp.Hall())
             {

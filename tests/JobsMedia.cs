@@ -7,7 +7,7 @@ namespace Tests
     public partial class JobTests
     {
         [Fact]
-        public void Job08_Download()
+        public void Download()
         {
             using (var app = TestApp.Hall())
             {
@@ -35,7 +35,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job09_Video()
+        public void Video()
         {
             using (var app = TestApp.Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
             {
@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_Photosphere()
+        public void Photosphere()
         {
             using (var app = TestApp.Hall())
             {
@@ -84,7 +84,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_QRCode()
+        public void QRCode()
         {
             using (var app = Start())
             {

@@ -11,7 +11,7 @@ namespace Tests
     public partial class JobTests
     {
         [Fact]
-        public void Job12_HallMenu()
+        public void HallMenu()
         {
             using (var app = TestApp.Hall(beforeLoad: Stored("VID-CIMA", "videos/cima_hd.mp4")))
             {
@@ -42,7 +42,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_Messages()
+        public void Messages()
         {
             using (var app = Start())
             {
@@ -57,7 +57,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_AnalyticsAndPush()
+        public void AnalyticsAndPush()
         {
             using (var app = new TestApp(0))
             {
@@ -77,7 +77,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_Unzip()
+        public void Unzip()
         {
             string data;
             using (var app = new TestApp(1))
@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job16_LookingAround()
+        public void LookingAround()
         {
             using (var app = TestApp.Hall())
             {
@@ -125,7 +125,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job17_SmallBehaviours()
+        public void SmallBehaviours()
         {
             using (var app = new TestApp(1))
             {
@@ -145,7 +145,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job18_VRHelpers()
+        public void VRHelpers()
         {
             using (var app = new TestApp(2))
             {
@@ -167,7 +167,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job19_StandaloneDownload()
+        public void StandaloneDownload()
         {
             using (var app = new TestApp(2))
             {

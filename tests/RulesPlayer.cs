@@ -204,7 +204,7 @@ namespace Tests
             app.Run("tap 20 1060");
             app.Ready("hall");
 
-            // Escape: from the gallery back to the hall (leaving VR and quitting are Job04's)
+            // Escape: from the gallery back to the hall (leaving VR and quitting are the Modes test's)
             app.OpenGallery("1|HS-FEATURED");
             app.Run("key Escape");
             app.Ready("hall");
